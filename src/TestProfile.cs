@@ -1,0 +1,180 @@
+using System;
+using System.Xml;
+
+namespace IXMENEX
+{
+  /// <summary>
+  /// Ordered list of TestInfo. XML order is kept on load and save.
+  /// </summary>
+  class Tests : System.Collections.CollectionBase, XmlStore
+  {
+    private const string mc_Test = "Test";
+    
+    public Tests()
+    {
+    }
+
+    public Tests(XmlNode FromNode)
+    {
+      // Appends to the empty list; loading into a filled collection through FromXml would add
+      // duplicates.
+      FromXml(FromNode);
+    }
+
+    public TestInfo Add(TestInfo NewTest)
+    {
+      List.Add(NewTest);
+      return NewTest;
+    }
+
+    public TestInfo this[int index]
+    {
+      get { return (TestInfo)List[index]; }
+      set { List[index] = value; }
+    }
+
+    public bool Contains(TestInfo ContainsTest)
+    {
+      return List.Contains(ContainsTest);
+    }
+
+    public int IndexOf(TestInfo IndexTest)
+    {
+      return List.IndexOf(IndexTest);
+    }
+
+    public void Remove(TestInfo RemoveTest)
+    {
+      List.Remove(RemoveTest);
+    }
+
+    public void FromV1(V1Doc doc)
+    {
+      foreach (V1Doc.V1Test t in doc.Tests)
+      {
+        Add(new TestInfo(t));
+      }
+    }
+
+    /// <summary>
+    /// Only direct children named "Test" are read. Other elements are ignored, and nothing is
+    /// cleared first.
+    /// </summary>
+    public void FromXml(XmlNode FromNode)
+    {
+      foreach (XmlNode node in FromNode.ChildNodes)
+      {
+        if (node.Name == mc_Test)
+        {
+          Add(new TestInfo(node));
+        }
+      }
+    }
+
+    public void ToXml(XmlNode TestsNode)
+    {
+      XmlNode node;
+      foreach (TestInfo test in List)
+      {
+        // Each test gets its own new "Test" element under TestsNode, mirroring what FromXml reads
+        // back.
+        node = TestsNode.AppendChild(TestsNode.OwnerDocument.CreateNode(XmlNodeType.Element, mc_Test, null));
+        test.ToXml(node);
+      }
+    }
+  }
+
+  /// <summary>
+  /// Plain settings holder for a chart. The Min/Max values only apply when the matching Manual
+  /// range flag is set.
+  /// </summary>
+  public class ChartProperties
+  {
+    private string m_sTitle;
+    private bool m_ShowLegend, m_ShowGridLines, m_ShowCutoffVoltage;
+    private bool m_ShowXAxisScrollbar, m_ShowYAxisScrollbar;
+    private bool m_ManualXRange;
+    private double m_MinX, m_MaxX;
+    private bool m_ManualYRange;
+    private double m_MinY, m_MaxY;
+
+    public ChartProperties()
+    {
+      // Title starts empty rather than null.
+      m_sTitle = "";
+    }
+
+    public string Title
+    {
+      get {return m_sTitle;}
+      set { m_sTitle = value; }
+
+    }
+
+    public bool ShowLegend
+    {
+      get { return m_ShowLegend; }
+      set { m_ShowLegend = value; }
+    }
+
+    public bool ShowGridLines
+    {
+      get { return m_ShowGridLines; }
+      set { m_ShowGridLines = value; }
+    }
+
+    public bool ShowCutoffVoltage
+    {
+      get { return m_ShowCutoffVoltage; }
+      set { m_ShowCutoffVoltage = value; }
+    }
+
+    public bool ShowXAxisScrollbar
+    {
+      get { return m_ShowXAxisScrollbar; }
+      set { m_ShowXAxisScrollbar = value; }
+    }
+
+    public bool ShowYAxisScrollbar
+    {
+      get { return m_ShowYAxisScrollbar; }
+      set { m_ShowYAxisScrollbar = value; }
+    }
+
+    public bool ManualXRange
+    {
+      get { return m_ManualXRange; }
+      set { m_ManualXRange = value; }
+    }
+
+    public double MinX
+    {
+      get { return m_MinX; }
+      set { m_MinX = value; }
+    }
+
+    public double MaxX
+    {
+      get { return m_MaxX; }
+      set { m_MaxX = value; }
+    }
+
+    public bool ManualYRange
+    {
+      get { return m_ManualYRange; }
+      set { m_ManualYRange = value; }
+    }
+
+    public double MinY
+    {
+      get { return m_MinY; }
+      set { m_MinY = value; }
+    }
+
+    public double MaxY
+    {
+      get { return m_MaxY; }
+      set { m_MaxY = value; }
+    }
+  }
+}
