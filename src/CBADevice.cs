@@ -61,14 +61,14 @@ namespace IXMENEX
         /// Turn the specified controls on.
         /// Switch_Select: M_SW0, M_SW1, M_FAN, M_LED0, M_LED1
         /// </summary>
-        public abstract void SwitchOn(byte Switch_Select);
+        public abstract void SwitchOn(ushort Switch_Select);
 
 
         /// <summary>
         /// Turn the specified controls off.
         /// Switch_Select: M_SW0, M_SW1, M_FAN, M_LED0, M_LED1
         /// </summary>
-        public abstract void SwitchOff(byte Switch_Select);
+        public abstract void SwitchOff(ushort Switch_Select);
 
         /// <summary>
         /// Disconnect

@@ -65,6 +65,13 @@ namespace IXMENEX
         /// </summary>
         public const byte M_CTRL_MASK = 0x2C;
 
+        public enum CBASwitchState : byte
+        {
+            Fan = M_FAN,
+            Blue_LED = M_LED1,
+            Voltage_Protection = M_LED0
+        }
+
         // The ADC works basically like this: sample some data (and hence pin values),
         // update our local set of sampled data (if we consume all the sampled data,
         // start the sampling task), and report the next available set of sampled
@@ -541,7 +548,7 @@ namespace IXMENEX
             return new CygnalPacket(cmd);
         }
 
-        public override void SwitchOn(byte Switch_Select)
+        public override void SwitchOn(ushort Switch_Select)
         {
             CBACmdBlock cmd;
             cmd = new CBACmdBlock();
@@ -552,7 +559,7 @@ namespace IXMENEX
             WriteCommand(cmd);
         }
 
-        public override void SwitchOff(byte Switch_Select)
+        public override void SwitchOff(ushort Switch_Select)
         {
             CBACmdBlock cmd;
             cmd = new CBACmdBlock();

@@ -60,6 +60,8 @@ namespace IXMENEX
   public enum TestState
   {
     Stopped = 0,
+    None = Stopped,
+    Ready = Stopped,
     Started = 1,
     Paused = 2,
     Recovery = 3
@@ -70,7 +72,9 @@ namespace IXMENEX
     Discharge = 0,
     ChargeMonitor = 1,
     DutyCycle = 2,
-    ConstantPower = 3
+    ConstantPower = 3,
+    None = 4,
+    Monitor = 5
   }
 
   /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 
 namespace IXMENEX
 {
@@ -175,6 +177,66 @@ namespace IXMENEX
     {
       get { return m_MaxY; }
       set { m_MaxY = value; }
+    }
+  }
+
+  /// <summary>
+  /// Named test settings that fill the test properties dialog. They are stored as a Test element
+  /// the way a document stores its tests, with no samples.
+  /// </summary>
+  public class TestProfile : IXmlSerializable
+  {
+    private string m_Name;
+    private TestInfo m_Settings;
+
+    public TestProfile()
+    {
+    }
+
+    public TestProfile(string Name, TestInfo Settings)
+    {
+      m_Name = Name;
+      m_Settings = Settings;
+    }
+
+    public string Name
+    {
+      get { return m_Name; }
+      set { m_Name = value; }
+    }
+
+    public TestInfo Settings
+    {
+      get { return m_Settings; }
+      set { m_Settings = value; }
+    }
+
+    public XmlSchema GetSchema()
+    {
+      return null;
+    }
+
+    public void ReadXml(XmlReader Reader)
+    {
+      m_Name = Reader.GetAttribute("Profile");
+      XmlNode Node = new XmlDocument().ReadNode(Reader);
+      m_Settings = new TestInfo(Node);
+    }
+
+    public void WriteXml(XmlWriter Writer)
+    {
+      Writer.WriteAttributeString("Profile", m_Name);
+      XmlDocument Doc = new XmlDocument();
+      XmlNode Node = Doc.AppendChild(Doc.CreateElement("Test"));
+      m_Settings.ToXml(Node);
+      foreach (XmlAttribute Att in Node.Attributes)
+      {
+        Writer.WriteAttributeString(Att.Name, Att.Value);
+      }
+      foreach (XmlNode Child in Node.ChildNodes)
+      {
+        Child.WriteTo(Writer);
+      }
     }
   }
 }

@@ -1139,6 +1139,7 @@ namespace IXMENEX {
         }
         private void InitForm()
         {
+            dpMain.Theme = new DefaultDockTheme();
         }
         #endregion Form management
 
