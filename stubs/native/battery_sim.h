@@ -14,8 +14,8 @@
 #include <stdlib.h>
 #include <time.h>
 
-#define SIM_INTERNAL_OHMS 0.05
-#define SIM_POLARISATION_OHMS 0.02
+#define SIM_INTERNAL_OHMS 0.1
+#define SIM_POLARISATION_OHMS 0.03
 #define SIM_POLARISATION_SECONDS 20.0
 #define SIM_EMPTY_FRACTION 0.78
 #define SIM_INTERNAL_TEMP_C 30.0
