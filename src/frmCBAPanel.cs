@@ -32,7 +32,6 @@ namespace IXMENEX
 		private bool m_Active;
 		private bool m_UnitLost;
 		private long m_RecoveryStart = -1;
-		private PrintDocument m_PrintDoc;
 
 		private C1Chart m_Chart;
 		private Label lblUnit, lblVoltage, lblCurrent, lblTemp, lblTime, lblCapacity;
@@ -43,6 +42,7 @@ namespace IXMENEX
 
 		public frmCBAPanel()
 		{
+			m_ChartProperties.ShowLegend = true;
 			InitializeComponent();
 			ConfigureAppSettings(false);
 		}
@@ -80,7 +80,6 @@ namespace IXMENEX
 
 			m_Chart = new C1Chart();
 			m_Chart.Dock = DockStyle.Fill;
-			m_Chart.Legend.Visible = true;
 			m_Chart.ChartArea.AxisY.Text = "Volts";
 			ContextMenuStrip Menu = new ContextMenuStrip();
 			Menu.Items.Add("Chart Properties...", null, new EventHandler(mnuChartProperties_Click));
@@ -747,7 +746,7 @@ namespace IXMENEX
 			}
 			m_Chart.Header.Text = m_ChartProperties.Title;
 			m_Chart.Header.Visible = m_ChartProperties.Title != "";
-			m_Chart.Legend.Visible = m_ChartProperties.ShowLegend || m_ChartProperties.Title == "" && !m_ChartProperties.ShowGridLines;
+			m_Chart.Legend.Visible = m_ChartProperties.ShowLegend;
 			m_Chart.ChartArea.AxisX.GridMajorVisible = m_Chart.ChartArea.AxisY.GridMajorVisible = m_ChartProperties.ShowGridLines;
 			m_Chart.ChartArea.AxisX.AutoMin = m_Chart.ChartArea.AxisX.AutoMax = !m_ChartProperties.ManualXRange;
 			m_Chart.ChartArea.AxisX.Min = m_ChartProperties.MinX;
@@ -850,14 +849,12 @@ namespace IXMENEX
 
 		public void AttachPrintDoc(PrintDocument Doc)
 		{
-			m_PrintDoc = Doc;
 			Doc.PrintPage += new PrintPageEventHandler(PrintPage);
 		}
 
 		public void DetachPrintDoc(PrintDocument Doc)
 		{
 			Doc.PrintPage -= new PrintPageEventHandler(PrintPage);
-			m_PrintDoc = null;
 		}
 
 		/// <summary>
