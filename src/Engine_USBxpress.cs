@@ -435,6 +435,7 @@ namespace IXMENEX
 			if (BaseLogWriter != null)
 			{
 				WriteLog(new object[]{
+					DateTime.Now,
 					BaseMajorVersion, 
 					BaseMinorVersion, 
 					BaseModuleVersion, 
@@ -450,6 +451,8 @@ namespace IXMENEX
 					BaseCalIIntercept, 
 					BaseCalLoIGain, 
 					BaseCalLoIIntercept, 
+					0.0,
+					0.0,
 					BaseCalTempVOffset, 
 					BaseCalVLoGain, 
 					BaseCalVMedGain, 

@@ -56,6 +56,26 @@ struct unit {
     struct battery battery;
 };
 
+/* Pulse width to load current: the program's table of (pulse width, amps) pairs, and above it
+   the straight line PW = 66.67 A + 61.163. */
+static double sim_amps_for_pulse_width(int pw)
+{
+    static const double table[][2] = {
+        {60, 0.047}, {65, 0.086}, {70, 0.164}, {82, 0.333}, {123, 0.947}, {164, 1.551},
+        {205, 2.170}, {250, 2.844}, {328, 4.020}, {410, 5.235}, {492, 6.460}, {574, 7.690},
+        {656, 8.923}, {738, 10.153}, {820, 11.383}};
+    const int n = sizeof table / sizeof table[0];
+    int i;
+    if (pw < table[0][0])
+        return 0;
+    if (pw >= table[n - 1][0])
+        return (pw - 61.163) / 66.67;
+    for (i = 0; i < n - 1; i++)
+        if (pw < table[i + 1][0])
+            return table[i][1] + (pw - table[i][0]) / (table[i + 1][0] - table[i][0]) * (table[i + 1][1] - table[i][1]);
+    return table[n - 1][1];
+}
+
 static struct unit units[MAX_UNITS];
 static int read_timeout = 500, write_timeout = 500;
 

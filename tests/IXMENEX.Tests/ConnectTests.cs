@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace IXMENEX.Tests
@@ -20,6 +21,7 @@ namespace IXMENEX.Tests
             Assert.Equal(30, Engine.AvgInternalTempC, 0);
             Assert.Equal(70, Engine.AvgExternalTempF, 0);
             Assert.Equal("CBA #1001", Engine.Name);
+            Fixture.WaitFor(() => Engine.Led0, 2);
             Assert.False(Engine.Fan);
             Assert.True(Engine.Led0);
             Program.StopAllEngines();
@@ -41,6 +43,52 @@ namespace IXMENEX.Tests
             Fixture.Init(0);
             new ConnectEngine(Program.g_Engines).CheckDevices(true);
             Assert.Equal(0, Program.g_Engines.Count);
+        }
+    
+        [Fact]
+        public void USBxpressUnitConnectsWithItsCalibratedReadings()
+        {
+            Fixture.Init(0, 1);
+            new ConnectEngine(Program.g_Engines).CheckDevices(true);
+            Assert.Equal(1, Program.g_Engines.Count);
+            Engine_USBxpress Engine = Assert.IsType<Engine_USBxpress>(Program.g_Engines[0]);
+            Assert.Equal("UX2001", Engine.BT.DeviceSerial);
+            Fixture.WaitFor(() => Engine.AvgVoltage > 12.7, 3);
+            Assert.Equal(12.8, Engine.AvgVoltage, 1);
+            Assert.Equal(0, Engine.AvgCurrent, 2);
+            Assert.Equal(30, Engine.AvgInternalTempC, 0);
+            Assert.Equal(70, Engine.AvgExternalTempF, 0);
+            Assert.Equal("CBA #2001", Engine.Name);
+            Assert.Equal(0, Engine.Amp);
+            Assert.True(Engine.SupportsDACurrentMode);
+            Program.StopAllEngines();
+        }
+
+        [Theory]
+        [InlineData(1, 0)]
+        [InlineData(0, 1)]
+        public void DataLogRowsHaveEveryColumn(int CygnalUnits, int USBxpressUnits)
+        {
+            Fixture.Init(CygnalUnits, USBxpressUnits);
+            Program.g_AppSettings.LogCBAData = true;
+            Program.g_AppSettings.Save();
+            string Folder = Path.GetDirectoryName(Program.g_AppSettings.Filename);
+            foreach (string Old in Directory.GetFiles(Folder, "*_log.csv"))
+                File.Delete(Old);
+            new ConnectEngine(Program.g_Engines).CheckDevices(true);
+            CBAEngine Engine = Program.g_Engines[0];
+            TestInfo Test = new TestInfo("Logged");
+            Test.TypeData = new TestInfo.DischargeTestTypeData(1, GraphType.AmpHrs, false, false, 0);
+            Engine.TestStart(Test);
+            System.Threading.Thread.Sleep(1500);
+            Assert.InRange(Engine.AvgCurrent, 0.8, 1.2);
+            Engine.TestStop();
+            Program.StopAllEngines();
+
+            string[] Lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(Folder, "*_log.csv")));
+            Assert.True(Lines.Length > 3);
+            Assert.Equal(27, Lines[0].Split(',').Length);
+            Assert.Equal(27, Lines[Lines.Length - 1].Split(',').Length);
         }
     }
 }
