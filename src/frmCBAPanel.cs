@@ -86,6 +86,7 @@ namespace IXMENEX
 			Menu.Items.Add("Add Note...", null, new EventHandler(mnuAddNote_Click));
 			m_Chart.ContextMenuStrip = Menu;
 			m_Chart.MouseDown += new MouseEventHandler(m_Chart_MouseDown);
+			m_Chart.Resize += new EventHandler(m_Chart_Resize);
 
 			Controls.Add(m_Chart);
 			Controls.Add(pnlReadings);
@@ -726,8 +727,8 @@ namespace IXMENEX
 				{
 					foreach (NoteData Note in Test.Notes)
 					{
-						if (Note.SeriesIndex >= 0)
-							Note.SeriesIndex = t;
+						// A note on a point belongs to its own test's trace.
+						Note.SeriesIndex = (Note.PointIndex >= 0 ? t : -1);
 						Note.ChartLabel = new C1.Win.C1Chart.Label();
 						m_Chart.ChartLabels.Add(Note.ChartLabel);
 					}
@@ -738,8 +739,12 @@ namespace IXMENEX
 				ChartDataSeries Cutoff = new ChartDataSeries();
 				Cutoff.Label = "Cutoff";
 				Cutoff.LineColor = Color.Gray;
+				double MaxX = 0;
+				foreach (ChartDataSeries Series in Volts)
+					foreach (double X in Series.X)
+						MaxX = Math.Max(MaxX, X);
 				Cutoff.X.Add(0);
-				Cutoff.X.Add(Volts[Volts.Count - 1].X[Math.Max(Volts[Volts.Count - 1].X.Count - 1, 0)]);
+				Cutoff.X.Add(MaxX);
 				Cutoff.Y.Add(Current.TestCutoffVolts);
 				Cutoff.Y.Add(Current.TestCutoffVolts);
 				Volts.Add(Cutoff);
@@ -755,10 +760,20 @@ namespace IXMENEX
 			m_Chart.ChartArea.AxisY.Min = m_ChartProperties.MinY;
 			m_Chart.ChartArea.AxisY.Max = m_ChartProperties.MaxY;
 			m_Chart.Refresh();
+			ConfigureNotes();
+		}
+
+		private void ConfigureNotes()
+		{
 			foreach (TestInfo Test in m_Tests)
 				foreach (NoteData Note in Test.Notes)
 					Note.ConfigureLabel(m_Chart);
 			m_Chart.Invalidate();
+		}
+
+		private void m_Chart_Resize(object sender, EventArgs e)
+		{
+			ConfigureNotes();
 		}
 
 		private Point m_MenuPoint;

@@ -154,8 +154,18 @@ namespace C1.Win.C1Chart
 
 		protected override void OnResize(EventArgs e)
 		{
+			Rectangle Plot = PlotRectangle(ClientRectangle);
+			m_ChartArea.PlotArea.Location = Plot.Location;
+			m_ChartArea.PlotArea.Size = Plot.Size;
 			base.OnResize(e);
 			Invalidate();
+		}
+
+		private Rectangle PlotRectangle(Rectangle Bounds)
+		{
+			bool Y2 = m_ChartArea.AxisY2.Visible && m_Groups[1].SeriesList.Count > 0;
+			int Top = Bounds.Top + (Header.Visible ? 34 : 12);
+			return Rectangle.FromLTRB(Bounds.Left + 64, Top, Bounds.Right - (Y2 ? 64 : 20), Bounds.Bottom - 44);
 		}
 
 		private static void Range(Axis Axis, IEnumerable<double> Values, out double Min, out double Max)
@@ -203,8 +213,7 @@ namespace C1.Win.C1Chart
 			g.TextRenderingHint = UseAntiAliasedText ? System.Drawing.Text.TextRenderingHint.AntiAlias : System.Drawing.Text.TextRenderingHint.SystemDefault;
 			g.FillRectangle(Brushes.White, Bounds);
 			bool Y2 = m_ChartArea.AxisY2.Visible && m_Groups[1].SeriesList.Count > 0;
-			int Top = Bounds.Top + (Header.Visible ? 34 : 12);
-			Rectangle Plot = Rectangle.FromLTRB(Bounds.Left + 64, Top, Bounds.Right - (Y2 ? 64 : 20), Bounds.Bottom - 44);
+			Rectangle Plot = PlotRectangle(Bounds);
 			if (Plot.Width < 10 || Plot.Height < 10) return;
 			m_ChartArea.PlotArea.Location = Plot.Location;
 			m_ChartArea.PlotArea.Size = Plot.Size;

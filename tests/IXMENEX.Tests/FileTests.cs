@@ -7,7 +7,7 @@ namespace IXMENEX.Tests
     [Collection("Units")]
     public class FileTests
     {
-        private static frmCBAPanel Document()
+        internal static frmCBAPanel Document()
         {
             Fixture.Init(0);
             frmCBAPanel Panel = new frmCBAPanel();
@@ -23,6 +23,10 @@ namespace IXMENEX.Tests
             Panel.ChartProperties.Title = "Bench run";
             Panel.ChartProperties.ManualYRange = true;
             Panel.ChartProperties.MaxY = 14;
+            NoteData Note = new NoteData(new System.Drawing.Font("DejaVu Sans", 9F));
+            Note.Text = "knee";
+            Note.PointIndex = 1;
+            Test.Notes.Add(Note);
             return Panel;
         }
 
@@ -44,6 +48,11 @@ namespace IXMENEX.Tests
             Assert.Equal(12.5, Test.Samples[1].Voltage);
             Assert.Equal("Bench run", Opened.ChartProperties.Title);
             Assert.Equal(14, Opened.ChartProperties.MaxY);
+            NoteData Note = Assert.Single(Test.Notes);
+            Assert.Equal("knee", Note.Text);
+            Assert.Equal(1, Note.PointIndex);
+            Assert.Equal(0, Note.SeriesIndex);
+            Assert.Equal(C1.Win.C1Chart.AttachMethodEnum.DataIndex, Note.ChartLabel.AttachMethod);
             Assert.True(Opened.Saved);
         }
 
