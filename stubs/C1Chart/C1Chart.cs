@@ -236,8 +236,8 @@ namespace C1.Win.C1Chart
 					float x = Plot.Left + Plot.Width * i / 5f, y = Plot.Bottom - Plot.Height * i / 5f;
 					if (m_ChartArea.AxisX.GridMajorVisible) g.DrawLine(Grid, x, Plot.Top, x, Plot.Bottom);
 					if (m_ChartArea.AxisY.GridMajorVisible) g.DrawLine(Grid, Plot.Left, y, Plot.Right, y);
-					g.DrawString((m_X0 + (m_X1 - m_X0) * i / 5).ToString("0.###"), Font, Brushes.Black, new RectangleF(x - 40, Plot.Bottom + 2, 80, 14), Center);
-					g.DrawString((m_Y0 + (m_Y1 - m_Y0) * i / 5).ToString("0.###"), Font, Brushes.Black, new RectangleF(Plot.Left - 62, y - 7, 58, 14), new StringFormat { Alignment = StringAlignment.Far });
+					g.DrawString((m_X0 + (m_X1 - m_X0) * i / 5).ToString("G4"), Font, Brushes.Black, new RectangleF(x - 40, Plot.Bottom + 2, 80, 14), Center);
+					g.DrawString((m_Y0 + (m_Y1 - m_Y0) * i / 5).ToString("G4"), Font, Brushes.Black, new RectangleF(Plot.Left - 62, y - 7, 58, 14), new StringFormat { Alignment = StringAlignment.Far });
 					if (Y2) g.DrawString((m_Z0 + (m_Z1 - m_Z0) * i / 5).ToString("0.#"), Font, Brushes.Black, Plot.Right + 4, y - 7);
 				}
 				g.DrawRectangle(Pens.Black, Plot);

@@ -31,6 +31,8 @@ namespace IXMENEX.Tests
         public void DocumentPageHasItsTitleTestsAndChart()
         {
             frmCBAPanel Panel = FileTests.Document();
+            Panel.Text = "Battery1";
+            Panel.RedrawChart();
             using (Bitmap Bitmap = new Bitmap(850, 1100))
             using (Graphics g = Graphics.FromImage(Bitmap))
             {
