@@ -39,6 +39,7 @@ namespace IXMENEX
 		private PictureBox picLed;
 		private frmTestProperties m_frmTestProperties;
 		private frmNewTestPrompt m_frmNewTestPrompt;
+		private PrintController m_PrintController;
 
 		public frmCBAPanel()
 		{
@@ -864,12 +865,15 @@ namespace IXMENEX
 
 		public void AttachPrintDoc(PrintDocument Doc)
 		{
+			m_PrintController = Doc.PrintController;
+			Doc.PrintController = new PageImagePrintController();
 			Doc.PrintPage += new PrintPageEventHandler(PrintPage);
 		}
 
 		public void DetachPrintDoc(PrintDocument Doc)
 		{
 			Doc.PrintPage -= new PrintPageEventHandler(PrintPage);
+			Doc.PrintController = m_PrintController;
 		}
 
 		/// <summary>
@@ -877,37 +881,23 @@ namespace IXMENEX
 		/// </summary>
 		internal void PrintPage(object sender, PrintPageEventArgs e)
 		{
-			// Drawn on a 200 dpi bitmap and then placed on the page, so that text and lines land
-			// alike on every printer.
 			Rectangle Bounds = e.MarginBounds;
-			using (Bitmap Page = new Bitmap(Bounds.Width * 2, Bounds.Height * 2))
-			using (Graphics g = Graphics.FromImage(Page))
-			{
-				g.ScaleTransform(2, 2);
-				g.Clear(Color.White);
-				DrawPage(g, new Rectangle(0, 0, Bounds.Width, Bounds.Height));
-				e.Graphics.DrawImage(Page, Bounds);
-			}
-			e.HasMorePages = false;
-		}
-
-		private void DrawPage(Graphics g, Rectangle Bounds)
-		{
 			float Y = Bounds.Top;
 			using (Font TitleFont = new Font(FontFamily.GenericSansSerif, 14F, FontStyle.Bold))
 			using (Font LineFont = new Font(FontFamily.GenericSansSerif, 10F))
 			{
-				g.DrawString(Text, TitleFont, Brushes.Black, Bounds.Left, Y);
-				Y += TitleFont.GetHeight(g) + 4;
+				e.Graphics.DrawString(Text, TitleFont, Brushes.Black, Bounds.Left, Y);
+				Y += TitleFont.GetHeight(e.Graphics) + 4;
 				foreach (TestInfo Test in m_Tests)
 				{
-					g.DrawString(Test.Name + "   " + Test.DateStarted.ToString("g"), LineFont, Brushes.Black, Bounds.Left, Y);
-					Y += LineFont.GetHeight(g);
+					e.Graphics.DrawString(Test.Name + "   " + Test.DateStarted.ToString("g"), LineFont, Brushes.Black, Bounds.Left, Y);
+					Y += LineFont.GetHeight(e.Graphics);
 				}
 			}
 			m_Chart.BlackAndWhite = Program.g_AppSettings.PrintBlackWhite;
-			m_Chart.Draw(g, Rectangle.FromLTRB(Bounds.Left, (int)Y + 8, Bounds.Right, Bounds.Bottom));
+			m_Chart.Draw(e.Graphics, Rectangle.FromLTRB(Bounds.Left, (int)Y + 8, Bounds.Right, Bounds.Bottom));
 			m_Chart.BlackAndWhite = false;
+			e.HasMorePages = false;
 			m_Chart.Invalidate();
 		}
 

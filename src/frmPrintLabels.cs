@@ -490,7 +490,7 @@ namespace IXMENEX
 
                 ConfigurePrintData();
                 // Replaces the default controller, so no printing progress window is shown.
-                m_PrintDocument.PrintController = new StandardPrintController();
+                m_PrintDocument.PrintController = new PageImagePrintController();
                 m_PrintDocument.Print();
                 // The data is dropped and the dialog completes only after Print returns. On an
                 // exception the error is reported and the dialog stays open.
