@@ -24,6 +24,12 @@ namespace IXMENEX.Tests
             Fixture.WaitFor(() => Engine.Led0, 2);
             Assert.False(Engine.Fan);
             Assert.True(Engine.Led0);
+
+            Engine.Identify();
+            bool Blinked = false;
+            Fixture.WaitFor(() => (Blinked |= !Engine.Led0) && false, 4);
+            Assert.True(Blinked);
+            Assert.True(Engine.Led0);
             Program.StopAllEngines();
         }
 
