@@ -12,6 +12,15 @@ namespace IXMENEX.Tests
     {
         private readonly Timer m_Timer = new Timer();
         public readonly List<string> Texts = new List<string>();
+        private readonly Dictionary<Type, Action<Form>> m_Answers = new Dictionary<Type, Action<Form>>();
+
+        /// <summary>
+        /// Fills in the next dialog of type T the way a user would, once.
+        /// </summary>
+        public void Answer<T>(Action<T> Fill) where T : Form
+        {
+            m_Answers[typeof(T)] = Form => Fill((T)Form);
+        }
 
         public Dialogs()
         {
@@ -23,7 +32,13 @@ namespace IXMENEX.Tests
                     Open.Add(Form);
                 foreach (Form Form in Open)
                 {
-                    if (Form.Modal && (Form is frmTestStopped || Form.GetType().Name.Contains("MessageBox")))
+                    Action<Form> Fill;
+                    if (Form.Modal && m_Answers.TryGetValue(Form.GetType(), out Fill))
+                    {
+                        m_Answers.Remove(Form.GetType());
+                        Fill(Form);
+                    }
+                    else if (Form.Modal && (Form is frmTestStopped || Form.GetType().Name.Contains("MessageBox")))
                     {
                         Texts.Add(AllText(Form));
                         Form.Close();

@@ -121,6 +121,20 @@ namespace IXMENEX.Tests
         }
 
         [Fact]
+        public void BatteryTemperatureLimitStopsTheTest()
+        {
+            using (Dialogs Dialogs = new Dialogs())
+            {
+                Program.g_AppSettings.TempLimit = true;
+                Program.g_AppSettings.TempLimitC = 20;
+                frmCBAPanel Panel = Open(new TestInfo.DischargeTestTypeData(2, GraphType.AmpHrs, false, false, 0));
+                RunToEnd(Panel, 10);
+                Fixture.WaitFor(() => Dialogs.Texts.Count > 0, 5);
+                Assert.Contains("battery temperature limit has been reached", Dialogs.All);
+            }
+        }
+
+        [Fact]
         public void PauseResumeAndStop()
         {
             frmCBAPanel Panel = Open(new TestInfo.DischargeTestTypeData(1, GraphType.AmpHrs, false, false, 0));
