@@ -62,9 +62,14 @@ namespace IXMENEX.Tests
             Assert.Equal(TestState.Stopped, Panel.Engine.TestState);
         }
 
-        [Fact]
-        public void DischargeRunsToItsCutoff()
+        [Theory]
+        [InlineData(1, 0)]
+        [InlineData(0, 1)]
+        public void DischargeRunsToItsCutoff(int CygnalUnits, int USBxpressUnits)
         {
+            Program.StopAllEngines();
+            Fixture.Init(CygnalUnits, USBxpressUnits);
+            new ConnectEngine(Program.g_Engines).CheckDevices(true);
             using (Dialogs Dialogs = new Dialogs())
             {
                 frmCBAPanel Panel = Open(new TestInfo.DischargeTestTypeData(2, GraphType.AmpHrs, false, false, 0));
