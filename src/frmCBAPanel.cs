@@ -160,7 +160,7 @@ namespace IXMENEX
 
 		internal void Display(DockPanel Panel, string Title, bool NewTest, CBAEngine Engine)
 		{
-			if (m_Filename == "")
+			if (Text == "")
 				Text = Title;
 			Show(Panel, DockState.Document);
 			if (Engine != null)
