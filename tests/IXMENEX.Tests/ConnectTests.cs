@@ -7,6 +7,19 @@ namespace IXMENEX.Tests
     [Collection("Units")]
     public class ConnectTests
     {
+        /// <summary>
+        /// The stand-in battery at rest: 12.8 V, no current, the unit at 30 C and the probe at 70 F.
+        /// </summary>
+        private static void AssertReadingsAtRest(CBAEngine Engine, string Name)
+        {
+            Fixture.WaitFor(() => Engine.AvgVoltage > 12.7, 3);
+            Assert.Equal(12.8, Engine.AvgVoltage, 1);
+            Assert.Equal(0, Engine.AvgCurrent, 2);
+            Assert.Equal(30, Engine.AvgInternalTempC, 0);
+            Assert.Equal(70, Engine.AvgExternalTempF, 0);
+            Assert.Equal(Name, Engine.Name);
+        }
+
         [Fact]
         public void CygnalUnitConnectsWithTheSimulatedReadings()
         {
@@ -15,12 +28,7 @@ namespace IXMENEX.Tests
             Assert.Equal(1, Program.g_Engines.Count);
             CBAEngine Engine = Program.g_Engines[0];
             Assert.IsType<Engine_Cygnal>(Engine);
-            Fixture.WaitFor(() => Engine.AvgVoltage > 12.7, 3);
-            Assert.Equal(12.8, Engine.AvgVoltage, 1);
-            Assert.Equal(0, Engine.AvgCurrent, 2);
-            Assert.Equal(30, Engine.AvgInternalTempC, 0);
-            Assert.Equal(70, Engine.AvgExternalTempF, 0);
-            Assert.Equal("CBA #1001", Engine.Name);
+            AssertReadingsAtRest(Engine, "CBA #1001");
             Fixture.WaitFor(() => Engine.Led0, 2);
             Assert.False(Engine.Fan);
             Assert.True(Engine.Led0);
@@ -59,12 +67,7 @@ namespace IXMENEX.Tests
             Assert.Equal(1, Program.g_Engines.Count);
             Engine_USBxpress Engine = Assert.IsType<Engine_USBxpress>(Program.g_Engines[0]);
             Assert.Equal("UX2001", Engine.BT.DeviceSerial);
-            Fixture.WaitFor(() => Engine.AvgVoltage > 12.7, 3);
-            Assert.Equal(12.8, Engine.AvgVoltage, 1);
-            Assert.Equal(0, Engine.AvgCurrent, 2);
-            Assert.Equal(30, Engine.AvgInternalTempC, 0);
-            Assert.Equal(70, Engine.AvgExternalTempF, 0);
-            Assert.Equal("CBA #2001", Engine.Name);
+            AssertReadingsAtRest(Engine, "CBA #2001");
             Assert.Equal(0, Engine.Amp);
             Assert.True(Engine.SupportsDACurrentMode);
             Program.StopAllEngines();
