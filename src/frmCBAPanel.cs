@@ -32,6 +32,7 @@ namespace IXMENEX
 		private bool m_Active;
 		private bool m_UnitLost;
 		private long m_RecoveryStart = -1;
+		private long m_PausedSeconds;
 
 		private C1Chart m_Chart;
 		private Label lblUnit, lblVoltage, lblCurrent, lblTemp, lblTime, lblCapacity;
@@ -248,6 +249,7 @@ namespace IXMENEX
 				Program.g_AppSettings.LastFile = Filename;
 			}
 			RedrawChart();
+			RefreshReadings();
 		}
 
 		private static XmlNode ReadDocument(string Filename)
@@ -428,9 +430,12 @@ namespace IXMENEX
 			{
 				TestInfo Test = CurrentTest;
 				TestState State = EngineState;
-				if (Test != null && (State == TestState.Started || State == TestState.Recovery))
+				// The engine's elapsed time runs on through a pause; samples keep the running time.
+				if (State == TestState.Paused && Test != null && Test.Samples.Count > 0)
+					m_PausedSeconds = m_Engine.TestElapsedSeconds - Test.Samples[Test.Samples.Count - 1].Time;
+				if (Test != null && (State == TestState.Started || State == TestState.Recovery) && m_Engine.TestElapsedSeconds - m_PausedSeconds >= 0)
 				{
-					long Seconds = m_Engine.TestElapsedSeconds;
+					long Seconds = m_Engine.TestElapsedSeconds - m_PausedSeconds;
 					double Volts = m_Engine.AvgVoltage, Amps = m_Engine.AvgCurrent;
 					if (Test.Samples.Count > 0)
 					{
@@ -611,6 +616,7 @@ namespace IXMENEX
 					}
 					Test.DateStarted = DateTime.Now;
 					m_RecoveryStart = -1;
+					m_PausedSeconds = 0;
 					m_Engine.TestStart(Test);
 					break;
 			}
@@ -841,20 +847,29 @@ namespace IXMENEX
 		{
 			using (Form Dialog = new Form())
 			{
+				System.Windows.Forms.Label lblCaption = new System.Windows.Forms.Label();
 				TextBox Box = new TextBox();
 				Button OK = new Button();
+				Button Cancel = new Button();
 				Dialog.Text = "Contoso Labs CBA III";
 				Dialog.ClientSize = new Size(320, 70);
 				Dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
 				Dialog.StartPosition = FormStartPosition.CenterParent;
-				Box.Bounds = new Rectangle(10, 10, 300, 20);
+				lblCaption.Text = Caption;
+				lblCaption.Bounds = new Rectangle(10, 13, 70, 20);
+				Box.Bounds = new Rectangle(80, 10, 230, 20);
 				OK.Text = "OK";
-				OK.Bounds = new Rectangle(235, 38, 75, 23);
+				OK.Bounds = new Rectangle(154, 38, 75, 23);
 				OK.DialogResult = DialogResult.OK;
-				Dialog.Controls.Add(new System.Windows.Forms.Label());
+				Cancel.Text = "Cancel";
+				Cancel.Bounds = new Rectangle(235, 38, 75, 23);
+				Cancel.DialogResult = DialogResult.Cancel;
+				Dialog.Controls.Add(lblCaption);
 				Dialog.Controls.Add(Box);
 				Dialog.Controls.Add(OK);
+				Dialog.Controls.Add(Cancel);
 				Dialog.AcceptButton = OK;
+				Dialog.CancelButton = Cancel;
 				return Dialog.ShowDialog(this) == DialogResult.OK ? Box.Text : null;
 			}
 		}

@@ -97,6 +97,7 @@ namespace IXMENEX
 			}
 			cboProfile.SelectedIndex = 0;
 			Fill(m_Test);
+			cboAmp.SelectedIndex = (int)m_Test.PowerAmpType;
 			txtName.Text = m_Test.Name;
 			txtDescription.Text = m_Test.Description;
 			Engine_USBxpress USBxpress = m_Engine as Engine_USBxpress;
@@ -108,7 +109,7 @@ namespace IXMENEX
 		}
 
 		/// <summary>
-		/// Fills every setting but the name and description from Test.
+		/// Fills every setting but the name, description and amplifier from Test.
 		/// </summary>
 		private void Fill(TestInfo Test)
 		{
@@ -119,7 +120,6 @@ namespace IXMENEX
 			txtWeight.Text = Test.BatteryWeight.ToString("0.###");
 			txtVoltage.Text = Test.BatteryVoltage.ToString("0.###");
 			txtCutoff.Text = Test.TestCutoffVolts.ToString("0.###");
-			cboAmp.SelectedIndex = (int)Test.PowerAmpType;
 			TestInfo.TestTypeData Data = Test.TypeData ?? new TestInfo.DischargeTestTypeData();
 			cboTestType.SelectedIndex = (int)Data.Type;
 			txtSecondsOn.Text = "";
@@ -269,7 +269,7 @@ namespace IXMENEX
 			XmlNode Node = Doc.AppendChild(Doc.CreateElement("T"));
 			Test.TypeData.ToXml(Node);
 			return string.Join("|", Test.BatteryType, Test.BatteryCells, Test.BatteryCapacity, Test.BatteryVoltage,
-				Test.BatteryWeight, Test.TestCutoffVolts, Test.PowerAmpType, Node.OuterXml);
+				Test.BatteryWeight, Test.TestCutoffVolts, Node.OuterXml);
 		}
 
 		protected override void OnOK()

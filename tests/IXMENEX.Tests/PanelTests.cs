@@ -79,6 +79,7 @@ namespace IXMENEX.Tests
                 Assert.Contains("Lead-acid 2 A: The cutoff voltage was reached.", Dialogs.All);
                 TestInfo Test = Panel.Tests[0];
                 Assert.True(Test.Samples.Count >= 3);
+                Assert.InRange(Test.Samples[0].Time, 0, 1);
                 Assert.True(Test.Samples[0].Voltage > 11.5);
                 Assert.True(Test.Samples[Test.Samples.Count - 1].Voltage <= 10.55);
                 Assert.InRange(Test.Samples[Test.Samples.Count - 1].Current, 1.5, 2.5);
@@ -143,11 +144,18 @@ namespace IXMENEX.Tests
         public void PauseResumeAndStop()
         {
             frmCBAPanel Panel = Open(new TestInfo.DischargeTestTypeData(1, GraphType.AmpHrs, false, false, 0));
+            TestInfo Test = Panel.Tests[0];
             Panel.StartTest();
+            Fixture.WaitFor(() => Test.Samples.Count >= 2, 5);
             Panel.StartTest();
             Assert.Equal(TestState.Paused, Panel.Engine.TestState);
+            Fixture.WaitFor(() => false, 3);
             Panel.StartTest();
             Assert.Equal(TestState.Started, Panel.Engine.TestState);
+            int Count = Test.Samples.Count;
+            Fixture.WaitFor(() => Test.Samples.Count >= Count + 2, 5);
+            for (int i = 1; i < Test.Samples.Count; i++)
+                Assert.InRange(Test.Samples[i].Time - Test.Samples[i - 1].Time, 1, 2);
             Panel.StopTest();
             Assert.Equal(TestState.Stopped, Panel.Engine.TestState);
         }
