@@ -154,7 +154,10 @@ namespace IXMENEX
 		public void StopReceivingDeviceNotifications()
 		{
 			if (m_NotificationHandle != IntPtr.Zero)
+			{
 				UnregisterDeviceNotification(m_NotificationHandle);
+				m_NotificationHandle = IntPtr.Zero;
+			}
 		}
 
 		public void CheckDevices(bool ConnectAll)
@@ -252,7 +255,15 @@ namespace IXMENEX
 
 				if (bFound == false)
 				{
-					ConnectTo(item);
+					// A unit that fails to connect is skipped, so the rest of the family is still tried.
+					try
+					{
+						ConnectTo(item);
+					}
+					catch
+					{
+						continue;
+					}
 					Update = true;
 					if ((ConnectAll == false)
 						&& (Program.g_Engines.OperatingMode != OpMode.MultiCBA)
@@ -282,7 +293,15 @@ namespace IXMENEX
 
 				if (bFound == false)
 				{
-					ConnectTo(item);
+					// A unit that fails to connect is skipped, so the rest of the family is still tried.
+					try
+					{
+						ConnectTo(item);
+					}
+					catch
+					{
+						continue;
+					}
 					Update = true;
 					if ((ConnectAll == false)
 						&& (Program.g_Engines.OperatingMode != OpMode.MultiCBA)
@@ -294,7 +313,7 @@ namespace IXMENEX
 
 		/// <summary>
 		/// Engines get no parent form, so OnPoll stops tests through TestStop. If Connect throws,
-		/// the engine is never added.
+		/// the engine's device is closed and the engine is never added.
 		/// </summary>
 		private void ConnectTo(ConnectInfo info)
 		{
@@ -303,8 +322,17 @@ namespace IXMENEX
 				engine = new Engine_Cygnal(null, 10, 10, 20, 100);
 			else
 				engine = new Engine_USBxpress(null, 15, 10, 20, 100);
-			engine.Connect(info);
-			engine.Start();
+			try
+			{
+				engine.Connect(info);
+				engine.Start();
+			}
+			catch
+			{
+				engine.BT.Disconnect();
+				engine.Dispose();
+				throw;
+			}
 			m_Engines.Add(engine);
 		}
 	}

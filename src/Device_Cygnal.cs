@@ -381,10 +381,15 @@ namespace IXMENEX
                 throw new ApplicationException("Already connected.");
             }
 
+            // A handle left open by a failed Connect is closed before the device is opened again.
+            if (m_Pipe != INVALID_HANDLE_VALUE)
+            {
+                F32x_Close(m_Pipe);
+            }
             m_Pipe = INVALID_HANDLE_VALUE;
             m_Index = DeviceID;
             // On failure m_State keeps the failure code, after which WriteCommand drops commands
-            // silently. A handle opened here stays in m_Pipe until Disconnect.
+            // silently. A handle opened here stays in m_Pipe until Disconnect or the next Connect.
             if (OpenDeviceFiles())
             {
                 byte expected_value = 0;

@@ -105,7 +105,11 @@ namespace IXMENEX
 			// A free note sits in the plot area. A point note attaches by data index in group 0,
 			// drawn joined to the point and Offset away from it.
 			if(SeriesIndex == -1)
+			{
+				m_ChartLabel.Connected = false;
+				m_ChartLabel.AttachMethod = AttachMethodEnum.Coordinate;
 				Layout(Chart);
+			}
 			else
 			{
 				m_ChartLabel.Compass = Compass;

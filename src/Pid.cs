@@ -71,11 +71,12 @@ namespace IXMENEX
 
       iTerm = m_iGain * m_iState;
       // The derivative acts on the change in Position, not on Error, so a setpoint step causes no
-      // kick. The first call after Reset measures from 0.
+      // kick; it is subtracted, so a rising Position lowers the output. The first call after
+      // Reset measures from 0.
       dTerm = m_dGain * (Position - m_dState);
       m_dState = Position;
 
-      return pTerm + dTerm + iTerm;
+      return pTerm - dTerm + iTerm;
     }
 
     /// <summary>

@@ -102,6 +102,8 @@ namespace IXMENEX {
     [MethodImpl(MethodImplOptions.Synchronized)]
     public virtual void Stop()
     {
+      // The thread clears m_Started and then m_Thread as it ends, so m_Thread is read once, first.
+      Thread Worker = m_Thread;
       if (!m_Started) {
         return;
       }
@@ -110,8 +112,8 @@ namespace IXMENEX {
 
       // Interrupt wakes the thread out of Sleep; Join then waits until OnShutdown has run. Must
       // not be called from the engine thread itself, as Join would wait on its own thread.
-      m_Thread.Interrupt();
-      m_Thread.Join();
+      Worker.Interrupt();
+      Worker.Join();
     }
 
     #endregion

@@ -323,8 +323,7 @@ namespace IXMENEX
 				Props.ShowXAxisScrollbar = this.chkXAxisScrollbar.Checked;
 				Props.ShowYAxisScrollbar = this.chkYAxisScrollbar.Checked;
 				Props.ManualXRange = this.chkManualXAxis.Checked;
-				// Parsing runs after the dialog has closed, even when the manual range is off, so
-				// non-numeric text throws out of ShowDialog rather than inside OnOK's handler.
+				// OnOK has already checked that the range boxes hold numbers.
 				Props.MinX = double.Parse(this.txtMinX.Text);
 				Props.MaxX = double.Parse(this.txtMaxX.Text);
 				Props.ManualYRange = this.chkManualYAxis.Checked;
@@ -367,6 +366,11 @@ namespace IXMENEX
 		{
 			try
 			{
+				double Value;
+				if (!ReadNumber(txtMinX, "the X-axis minimum", out Value) || !ReadNumber(txtMaxX, "the X-axis maximum", out Value)
+					|| !ReadNumber(txtMinY, "the Y-axis minimum", out Value) || !ReadNumber(txtMaxY, "the Y-axis maximum", out Value))
+					return;
+
 				// Save and close form
 				base.OnOK();
 			}

@@ -302,6 +302,7 @@ namespace IXMENEX
 						pItem = lstCBANames.Items[i];
 						if (pItem.SubItems[1].Text == pKeyInfo.Serial.ToString("0"))
 						{
+							if (pItem.Tag != null) m_Names.Remove((CBAName)pItem.Tag);
 							lstCBANames.Items.Remove(pItem);
 							break;
 						}
@@ -399,6 +400,7 @@ namespace IXMENEX
 					lstLicenseKeys.Items.Add(pNewItem);
 
 
+					if (pItem.Tag != null) m_Names.Remove((CBAName)pItem.Tag);
 					lstCBANames.Items.Remove(pItem);
 
 					m_bKeysModified = true;
@@ -578,9 +580,8 @@ namespace IXMENEX
 				Keys.Parse(m_Keys.ToString());
 				Names.Parse(m_Names.ToString());
 			}
-			// The restart notice depends only on whether a key was added, deleted or licensed, not
-			// on the dialog result.
-			if (m_bKeysModified)
+			// The restart notice is shown only when an added, deleted or licensed key was kept.
+			if (dRes == DialogResult.OK && m_bKeysModified)
 			{
 				MessageBox.Show(this, "You must exit and restart the program before changes will take affect.", "Contoso Labs CBA III", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
@@ -707,6 +708,10 @@ namespace IXMENEX
 				if (components != null)
 				{
 					components.Dispose();
+				}
+				if (m_frmNewKey != null)
+				{
+					m_frmNewKey.Dispose();
 				}
 			}
 			base.Dispose( disposing );

@@ -694,6 +694,7 @@ namespace IXMENEX {
                     // window gives 1536x832. Otherwise it takes the main window's size and
                     // location.
                     if (this.WindowState == FormWindowState.Maximized) {
+                        m_PrintPreviewDialog.StartPosition = FormStartPosition.Manual;
                         m_PrintPreviewDialog.Size = new Size((int)(this.Size.Width * .8), (int) (this.Size.Height * .8));
                         Screen CurScreen = Screen.FromControl(this);
                         m_PrintPreviewDialog.Location = new Point((int)(CurScreen.Bounds.Width * .1), (int) (CurScreen.Bounds.Height * .1));
@@ -717,9 +718,11 @@ namespace IXMENEX {
         {
             try {
                 this.Cursor = Cursors.WaitCursor;
-                PrintDocument PrintDoc = new PrintDocument();
+                if (m_PrintDocument == null) {
+                    m_PrintDocument = new PrintDocument();
+                }
                 PageSetupDialog PageSetup = new PageSetupDialog();
-                PageSetup.Document = PrintDoc;
+                PageSetup.Document = m_PrintDocument;
                 PageSetup.AllowPrinter = true;
                 PageSetup.ShowDialog(this);
             } catch (Exception ex) {

@@ -381,6 +381,10 @@ namespace IXMENEX
         {
             try
             {
+                double Limit;
+                if (m_TempProbeConnected && !ReadNumber(txtBatteryTemp, "the battery temperature limit", out Limit))
+                    return;
+
                 // Settings changes:
                 if (m_Settings.DisplayFahrenheit != radDisplayF.Checked)
                 {
@@ -395,8 +399,7 @@ namespace IXMENEX
                 if (m_TempProbeConnected)
                 {
                     m_Settings.TempLimit = chkStopTemp.Checked;
-                    // Throws on empty or non-numeric text; the catch below reports it, leaves the
-                    // earlier assignments in m_Settings, and skips Save and base.OnOK.
+                    // The text was checked to be a number before any setting changed.
                     Single val = Single.Parse(txtBatteryTemp.Text);
 
                     // The typed value is stored as entered in the chosen unit, and the other unit

@@ -121,7 +121,7 @@ namespace IXMENEX
 
                         return String.Format("{0} {1} @ {2:0.0}A", m_BatteryCells, theBattery.BatteryTypeName, theCurrent);
                     } 
-                    else if (m_TestTypeData is TestInfo.ChargeMonitorTestTypeData)
+                    else if (m_TestTypeData is TestInfo.ChargeMonitorTestTypeData || m_TestTypeData == null)
                     {
                         return String.Format("{0} {1}", m_BatteryCells, theBattery.BatteryTypeName);
                      } 
@@ -595,7 +595,8 @@ namespace IXMENEX
                 {
                     // When the owner is maximized, the preview is placed inset by 10% of the
                     // screen size. Otherwise it covers the owner exactly.
-                    m_PrintPreviewDialog.Size = new Size((int)(Owner.Size.Width * .8), (int)(this.Size.Height * .8));
+                    m_PrintPreviewDialog.StartPosition = FormStartPosition.Manual;
+                    m_PrintPreviewDialog.Size = new Size((int)(Owner.Size.Width * .8), (int)(Owner.Size.Height * .8));
                     Screen theScreen = Screen.FromControl(Owner);
                     m_PrintPreviewDialog.Location = new Point((int)(theScreen.Bounds.Width * .1), (int)(theScreen.Bounds.Height * .1));
                 }
@@ -678,7 +679,7 @@ namespace IXMENEX
             {
                 // Each file is parsed on its first tick, and the result is cached in Tag.
                 // Unticking keeps the cache, so ticking again does not reread the file. If parsing
-                // throws, the error is reported and Tag stays null.
+                // throws, the error is reported, Tag stays null and the file is unticked.
                 if (e.Item.Checked && e.Item.Tag == null)
                 {
                     e.Item.Tag = ParseXml(e.Item.Text);
@@ -688,6 +689,7 @@ namespace IXMENEX
             catch (Exception ex)
             {
                 Program.ErrorHandler(ex);
+                e.Item.Checked = false;
             }
         }
 

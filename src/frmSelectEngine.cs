@@ -284,7 +284,10 @@ namespace IXMENEX
                     base.OnOK();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Program.ErrorHandler(ex);
+            }
         }
     }
 }

@@ -23,6 +23,12 @@ namespace IXMENEX.Tests
             Assert.Equal(4, Avg.Mean);
         }
 
+        [Fact]
+        public void PidDerivativeOpposesARisingPosition()
+        {
+            Assert.Equal(-1, new Pid(0, 0, 1).UpdatePID(0, 1));
+        }
+
         static void WriteString(BinaryWriter W, string S)
         {
             if (S.Length < 0xFF)

@@ -161,6 +161,24 @@ namespace IXMENEX.Tests
         }
 
         [Fact]
+        public void ChartPropertiesStayOpenUntilTheRangeIsANumber()
+        {
+            using (Dialogs Dialogs = new Dialogs())
+            {
+                const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                frmChartProperties Dialog = new frmChartProperties();
+                typeof(frmChartProperties).GetField("m_Properties", Private).SetValue(Dialog, new ChartProperties());
+                Dialog.Show();
+                ((TextBox)typeof(frmChartProperties).GetField("txtMinX", Private).GetValue(Dialog)).Text = "abc";
+                typeof(frmChartProperties).GetMethod("OnOK", Private).Invoke(Dialog, null);
+                Assert.Equal(DialogResult.None, Dialog.DialogResult);
+                Fixture.WaitFor(() => Dialogs.Texts.Count > 0, 5);
+                Assert.Contains("Enter a number for the X-axis minimum.", Dialogs.All);
+                Dialog.Close();
+            }
+        }
+
+        [Fact]
         public void PropertiesRefuseValuesOutsideTheUnitsLimits()
         {
             using (Dialogs Dialogs = new Dialogs())

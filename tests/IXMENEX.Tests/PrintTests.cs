@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Xunit;
 
 namespace IXMENEX.Tests
@@ -52,20 +54,35 @@ namespace IXMENEX.Tests
             string Folder = Path.Combine(Path.GetTempPath(), "labels");
             Directory.CreateDirectory(Folder);
             FileTests.Document().Write(Path.Combine(Folder, "first.bt2"));
+            string Saved = File.ReadAllText(Path.Combine(Folder, "first.bt2"));
+            File.WriteAllText(Path.Combine(Folder, "second.bt2"), Regex.Replace(Saved, "<TestType .*?</TestType>", "", RegexOptions.Singleline));
+            File.WriteAllText(Path.Combine(Folder, "third.bt2"), "not a test");
 
-            frmPrintLabels Labels = new frmPrintLabels();
-            typeof(frmPrintLabels).GetField("m_InitialDirectory", Private).SetValue(Labels, Folder);
-            object Data = typeof(frmPrintLabels).GetMethod("ParseXml", Private).Invoke(Labels, new object[] { "first.bt2" });
-            Assert.Equal(1, ((System.Collections.ICollection)Data).Count);
-            object Label = ((System.Collections.IList)Data)[0];
-            Assert.Contains("Run 1", (string)Label.GetType().GetProperty("Line2").GetValue(Label, null));
-            typeof(frmPrintLabels).GetField("m_Data", Private).SetValue(Labels, Data);
-            using (Bitmap Bitmap = new Bitmap(850, 1100))
-            using (Graphics g = Graphics.FromImage(Bitmap))
+            using (Dialogs Dialogs = new Dialogs())
             {
-                g.Clear(Color.White);
-                typeof(frmPrintLabels).GetMethod("doc_PrintPage", Private).Invoke(Labels, new object[] { null, Page(g) });
-                Assert.True(DarkPixels(Bitmap, new Rectangle(30, 55, 260, 90)) > 100);
+                frmPrintLabels Labels = new frmPrintLabels();
+                typeof(frmPrintLabels).GetField("m_InitialDirectory", Private).SetValue(Labels, Folder);
+                typeof(frmPrintLabels).GetField("m_PrintDocument", Private).SetValue(Labels, new PrintDocument());
+                Labels.Show();
+                ListView Files = (ListView)typeof(frmPrintLabels).GetField("lstTests", Private).GetValue(Labels);
+                foreach (ListViewItem Item in Files.Items)
+                    Item.Checked = true;
+                foreach (ListViewItem Item in Files.Items)
+                    Assert.Equal(Item.Text != "third.bt2", Item.Checked);
+                Assert.Equal("2 files\r\n2 tests", ((Label)typeof(frmPrintLabels).GetField("lblCounts", Private).GetValue(Labels)).Text);
+
+                typeof(frmPrintLabels).GetMethod("ConfigurePrintData", Private).Invoke(Labels, null);
+                object Label = ((System.Collections.IList)typeof(frmPrintLabels).GetField("m_Data", Private).GetValue(Labels))[0];
+                Assert.Contains("Run 1", (string)Label.GetType().GetProperty("Line2").GetValue(Label, null));
+                using (Bitmap Bitmap = new Bitmap(850, 1100))
+                using (Graphics g = Graphics.FromImage(Bitmap))
+                {
+                    g.Clear(Color.White);
+                    typeof(frmPrintLabels).GetMethod("doc_PrintPage", Private).Invoke(Labels, new object[] { null, Page(g) });
+                    Assert.True(DarkPixels(Bitmap, new Rectangle(30, 55, 260, 90)) > 100);
+                    Assert.True(DarkPixels(Bitmap, new Rectangle(305, 55, 260, 90)) > 100);
+                }
+                Labels.Close();
             }
         }
     }
