@@ -256,14 +256,8 @@ namespace IXMENEX
 				if (bFound == false)
 				{
 					// A unit that fails to connect is skipped, so the rest of the family is still tried.
-					try
-					{
-						ConnectTo(item);
-					}
-					catch
-					{
+					if (!ConnectTo(item))
 						continue;
-					}
 					Update = true;
 					if ((ConnectAll == false)
 						&& (Program.g_Engines.OperatingMode != OpMode.MultiCBA)
@@ -294,14 +288,8 @@ namespace IXMENEX
 				if (bFound == false)
 				{
 					// A unit that fails to connect is skipped, so the rest of the family is still tried.
-					try
-					{
-						ConnectTo(item);
-					}
-					catch
-					{
+					if (!ConnectTo(item))
 						continue;
-					}
 					Update = true;
 					if ((ConnectAll == false)
 						&& (Program.g_Engines.OperatingMode != OpMode.MultiCBA)
@@ -313,9 +301,9 @@ namespace IXMENEX
 
 		/// <summary>
 		/// Engines get no parent form, so OnPoll stops tests through TestStop. If Connect throws,
-		/// the engine's device is closed and the engine is never added.
+		/// the engine's device is closed, the engine is never added and false is returned.
 		/// </summary>
-		private void ConnectTo(ConnectInfo info)
+		private bool ConnectTo(ConnectInfo info)
 		{
 			CBAEngine engine;
 			if (info.DeviceType == typeof(Device_Cygnal))
@@ -331,9 +319,10 @@ namespace IXMENEX
 			{
 				engine.BT.Disconnect();
 				engine.Dispose();
-				throw;
+				return false;
 			}
 			m_Engines.Add(engine);
+			return true;
 		}
 	}
 }

@@ -382,10 +382,7 @@ namespace IXMENEX
             }
 
             // A handle left open by a failed Connect is closed before the device is opened again.
-            if (m_Pipe != INVALID_HANDLE_VALUE)
-            {
-                F32x_Close(m_Pipe);
-            }
+            Disconnect();
             m_Pipe = INVALID_HANDLE_VALUE;
             m_Index = DeviceID;
             // On failure m_State keeps the failure code, after which WriteCommand drops commands
